@@ -60,8 +60,8 @@ namespace BootstrapperUtilityApp
                 // Logging only becomes possible from this point on. The catch blocks check logPath
                 // for that reason, and if the failure happens earlier they only print usage.
                 Logger.Instance.LogFilePath = logPath;
-                Logger.Instance.Log(LogLevel.TRACE, "Main()");
-                Logger.Instance.Log(LogLevel.TRACE, "args = " + String.Join(", ", args));
+                Logger.Instance.Log(LogLevel.Verbose, "Main()");
+                Logger.Instance.Log(LogLevel.Verbose, "args = " + String.Join(", ", args));
 
                 //Pre install actions
                 if (cmd.GetSwitch(CMD_PRE_INSTALL))
@@ -75,22 +75,22 @@ namespace BootstrapperUtilityApp
                     // failing.
                     string mupXmlPath = cmd.GetValue(CMD_MUP_XML); // Mup.xml is not required and not exist in old spec
 
-                    Logger.Instance.Log(LogLevel.TRACE, "Copy WirelessSetup.exe to Package Cache directory");
+                    Logger.Instance.Log(LogLevel.Verbose, "Copy WirelessSetup.exe to Package Cache directory");
                     // Passing true overwrites a file of the same name already in the cache, so a
                     // rerun does not throw. The bundle cache directory has to exist beforehand,
                     // since File.Copy does not create it.
                     File.Copy(wirelessSetupFullPath, Path.Combine(bundleCachePath, Path.GetFileName(wirelessSetupFullPath)), true);
 
-                    Logger.Instance.Log(LogLevel.TRACE, "Copy setup.xml to Package Cache directory");
+                    Logger.Instance.Log(LogLevel.Verbose, "Copy setup.xml to Package Cache directory");
                     File.Copy(setupXmlPath, Path.Combine(bundleCachePath, Path.GetFileName(setupXmlPath)), true);
 
                     if (mupXmlPath != null)
                     {
-                        Logger.Instance.Log(LogLevel.TRACE, "Copy mup.xml to Package Cache directory");
+                        Logger.Instance.Log(LogLevel.Verbose, "Copy mup.xml to Package Cache directory");
                         File.Copy(mupXmlPath, Path.Combine(bundleCachePath, Path.GetFileName(mupXmlPath)), true);
                     }
 
-                    Logger.Instance.Log(LogLevel.TRACE, "Copy Extensions folder if exist");
+                    Logger.Instance.Log(LogLevel.Verbose, "Copy Extensions folder if exist");
                     // GetDirectoryName takes the folder of the setup program, so the optional
                     // Extensions folder is looked for next to it, not next to setup.xml.
                     string extensionsDir = Path.Combine(Path.GetDirectoryName(wirelessSetupFullPath), "Extensions");
@@ -99,7 +99,7 @@ namespace BootstrapperUtilityApp
                         CommonFiles.DirectoryCopy(extensionsDir, Path.Combine(bundleCachePath, "Extensions"), true);
                     }
 
-                    Logger.Instance.Log(LogLevel.TRACE, "Finish");
+                    Logger.Instance.Log(LogLevel.Verbose, "Finish");
                 }
 
                 //Post install actions
@@ -114,7 +114,7 @@ namespace BootstrapperUtilityApp
                 // that case the logger never got a file path.
                 if (logPath != null)
                 {
-                    Logger.Instance.Log(LogLevel.ERROR, ex.Message);
+                    Logger.Instance.Log(LogLevel.Error, ex.Message);
                 }
                 BootstrapperUtilityApp.ShowHelp();
                 return (int)ReturnCodes.ERROR;
@@ -123,7 +123,7 @@ namespace BootstrapperUtilityApp
             {
                 if (logPath != null)
                 {
-                    Logger.Instance.Log(LogLevel.ERROR, e);
+                    Logger.Instance.Log(LogLevel.Error, e);
                 }
                 return (int)ReturnCodes.ERROR;
             }
