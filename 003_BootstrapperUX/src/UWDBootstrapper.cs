@@ -59,7 +59,7 @@ namespace BootstrapperUX
                 {
                     // Logging is attached to the Burn engine before anything else, so later
                     // failures, including those in the catch blocks, reach the Burn log.
-                    Engine.Log(LogLevel.Verbose, "Entry point of WiX - Run method");
+                    Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Verbose, "Entry point of WiX - Run method");
 
                     // Set this instance of Engine in Logging callback class so that we can get hooking to the OnLog Event
                     Log.SetBurnEngine(this.Engine);
@@ -93,7 +93,7 @@ namespace BootstrapperUX
                         // bare base name, which every bundle then shares.
                         if (!GetSingletonMutex(generateUniqueMutexName(this.Engine.StringVariables["WixBundleName"], this.m_model.Version.ToString(), this.m_model.BundleId)))
                         {
-                            Engine.Log(LogLevel.Error, "Unable to secure Bootstrapper mutex");
+                            Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Error, "Unable to secure Bootstrapper mutex");
                             this.Model.ReturnCode = ReturnCode.INSTALLER_ALREADY_RUNNING;
                             this.Model.ResultMessage = this.Model.GetLocalizedString("Error_1618");
                             ShowErrorMessage();
@@ -104,7 +104,7 @@ namespace BootstrapperUX
                         }
 
                         // Gather data
-                        if (this.m_model.State == InstallationState.Initializing)
+                        if (this.m_model.State == InstallBundleState.Initializing)
                         {
                             // Launch conditions can mark the result Blocked, which is why the
                             // result is checked again after the window is created.

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Interop;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using BootstrapperUX.Models;
 using BootstrapperUX.ViewModels;
