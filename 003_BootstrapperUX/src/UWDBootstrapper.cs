@@ -16,6 +16,8 @@ using BootstrapperUX.Views;
 using CommonUtils;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
+[assembly: BootstrapperApplication(typeof(BootstrapperUX.UWDBootstrapper))]
+
 namespace BootstrapperUX
 {
     /// <summary>
