@@ -9,25 +9,24 @@ using Xunit;
 namespace BootstrapperUX.Tests
 {
     /// <summary>
-    /// Loads the data that BootstrapperUX ships beside its assembly, as LoadConfiguration loads it
+    /// Loads the data that the build copies beside BootstrapperUX.dll, as LoadConfiguration loads it
     /// </summary>
     public class ShippedDataFixture
     {
         public string ProjectFolder { get; }
 
-        public string ResourcesFolder { get; }
+        public string ResourcesFolder { get; } = AppDomain.CurrentDomain.BaseDirectory;
 
         public UWDBundleDefinition Definition { get; }
 
         public ShippedDataFixture()
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            string folder = ResourcesFolder;
             while (!Directory.Exists(Path.Combine(folder, "003_BootstrapperUX")))
             {
                 folder = Path.GetDirectoryName(folder);
             }
             ProjectFolder = Path.Combine(folder, "003_BootstrapperUX");
-            ResourcesFolder = Path.Combine(ProjectFolder, "Resources");
             Definition = new UWDBundleDefinition(Path.Combine(ResourcesFolder, "UWDBundleDefinition.xml"), ResourcesFolder);
         }
     }
