@@ -78,7 +78,10 @@ namespace CommonUtils
                 if (msg != null)
                 {
                     string data = DateTime.Now + " : " + "[" + level + "] " + msg;
-                    File.AppendAllText(LogFilePath, data + "\r\n");
+                    lock (this)
+                    {
+                        File.AppendAllText(LogFilePath, data + "\r\n");
+                    }
                 }
             }
             catch (Exception ex)

@@ -32,15 +32,21 @@ namespace CommonUtils
         private string[] GetPnPDevices()
         {
             List<string> pnpDevices = new List<string>();
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT HardwareID FROM Win32_PnPEntity WHERE DeviceID LIKE '%VEN_8086%'");
-            foreach (ManagementObject device in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT HardwareID FROM Win32_PnPEntity WHERE DeviceID LIKE '%VEN_8086%'"))
+            using (ManagementObjectCollection devices = searcher.Get())
             {
-                object obj = device.GetPropertyValue("HardwareID");
-                if (obj != null)
+                foreach (ManagementObject device in devices)
                 {
-                    foreach (string hardwareId in (string[])obj)
+                    using (device)
                     {
-                        pnpDevices.Add(hardwareId);
+                        object obj = device.GetPropertyValue("HardwareID");
+                        if (obj != null)
+                        {
+                            foreach (string hardwareId in (string[])obj)
+                            {
+                                pnpDevices.Add(hardwareId);
+                            }
+                        }
                     }
                 }
             }

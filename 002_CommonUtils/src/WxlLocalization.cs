@@ -100,7 +100,7 @@ namespace CommonUtils
         static WxlLocalization()
         {
             //Build the Locale table
-            _Locales = new Dictionary<string, WxlLocale>();
+            _Locales = new Dictionary<string, WxlLocale>(StringComparer.OrdinalIgnoreCase);
             _CurrentLocale = null;
             _CurrentLcid = null;
             _DefaultLocale = null;
@@ -159,7 +159,7 @@ namespace CommonUtils
                         _CurrentLcid = value;
                         _CurrentLocale = _Locales[lowerValue];
                     }
-                    else if (_Locales.ContainsKey(lowerValue.Substring(0, 2)))
+                    else if (lowerValue.Length >= 2 && _Locales.ContainsKey(lowerValue.Substring(0, 2)))
                     {
                         //Try language-only fallback
                         _CurrentLcid = value;
@@ -235,7 +235,7 @@ namespace CommonUtils
                 }
                 else
                 {
-                    return System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly;
+                    return (System.Windows.Forms.MessageBoxOptions)0;
                 }
             }
         }
@@ -342,7 +342,10 @@ namespace CommonUtils
                             }
                         }
 
-                        _Locales.Add(sId, locale);
+                        if (!_Locales.ContainsKey(sId))
+                        {
+                            _Locales.Add(sId, locale);
+                        }
                         if (string.Compare(sId.ToLower(), "zh-hant") == 0)
                         {
                             _Locales.Add("zh-tw", locale);

@@ -65,7 +65,7 @@ namespace CommonUtils
             {
                 _LocalStrings[sId] = sValue;
             }
-            else
+            else if (!_LocalStrings.ContainsKey(sId))
             {
                 _LocalStrings.Add(sId, sValue);
             }
@@ -82,7 +82,7 @@ namespace CommonUtils
             {
                 _LocalStrings[sId] = sValue;
             }
-            else
+            else if (!_LocalStrings.ContainsKey(sId))
             {
                 _LocalStrings.Add(sId, sValue);
             }

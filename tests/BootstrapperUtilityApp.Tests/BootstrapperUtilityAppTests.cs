@@ -72,6 +72,10 @@ namespace BootstrapperUtilityApp.Tests
             }
             Assert.Contains("Copy Extensions folder if exist", ReadLog("pre.log"));
             Assert.Contains("Finish", ReadLog("pre.log"));
+
+            // A second run finds the files already in the cache and overwrites them
+            Assert.Equal(0, Run(out output, "-preinstall", "-s", "setup/setup.xml", "-b", "setup/WirelessSetup.exe", "-c", "cache", "-l", "rerun.log"));
+            Assert.Contains("Finish", ReadLog("rerun.log"));
         }
 
         [Fact]

@@ -35,12 +35,13 @@ namespace CommonUtils.Tests
             Directory.CreateDirectory(Folder);
             File.WriteAllText(Path.Combine(Folder, "en-us.wxl"), Wxl("en-us",
                 "<String Id='IDS_Title'>Setup</String><String Id='IDS_Override'>Plain</String>" +
-                "<String Id='IDS_Feature_Driver'>Driver</String><String Id='Error_1603'>Fatal error</String>"));
-            File.WriteAllText(Path.Combine(Folder, "en-us.ext.wxl"), Wxl("en-us", "<String Id='IDS_Override'>Extended</String>"));
+                "<String Id='IDS_Feature_Driver'>Driver</String><String Id='Error_1603'>Fatal error</String><String Id='IDS_Fixed' Overridable='no'>Fixed</String>"));
+            File.WriteAllText(Path.Combine(Folder, "en-us.ext.wxl"), Wxl("en-us",
+                "<String Id='IDS_Fixed'>Changed</String><String Id='IDS_Override'>Extended</String>"));
             File.WriteAllText(Path.Combine(Folder, "de-de.wxl"), Wxl("de-de", "<String Id='IDS_Title'>Installation</String>"));
 
             Definition = Load("en-us",
-                "<Locale Id='de-de' WxlFile='de-de.wxl' /><Locale Id='ar-sa' WxlFile='de-de.wxl' /><Locale Id='he-il' WxlFile='de-de.wxl' />",
+                "<Locale Id='de-DE' WxlFile='de-de.wxl' /><Locale Id='de-AT' WxlFile='de-de.wxl' /><Locale Id='ar-sa' WxlFile='de-de.wxl' /><Locale Id='he-il' WxlFile='de-de.wxl' />",
                 "10.0",
                 "<BlockExtensions><ExtensionId>{11111111-2222-3333-4444-555555555555}</ExtensionId></BlockExtensions>" +
                 "<CustomBurnVariables><Variable Name='ProductLabel' Value='IDS_Title' Localization='true' /><Variable Name='Vendor' Value='Example' Localization='false' /></CustomBurnVariables>" +
@@ -143,7 +144,7 @@ namespace CommonUtils.Tests
                 WxlLocalization.UpdateLocale();
 
                 Assert.Equal("de-DE", WxlLocalization.Locale);
-                Assert.Equal("de-de", WxlLocalization.LocaleId);
+                Assert.Equal("de-DE", WxlLocalization.LocaleId);
                 Assert.Equal("Installation", WxlLocalization.GetString("IDS_Title"));
             }
             finally
@@ -155,7 +156,12 @@ namespace CommonUtils.Tests
         [Fact]
         public void Locale_FallsBackToLanguageThenToDefaultTable()
         {
+            // An id is matched whatever its case, before the language alone
             WxlLocalization.Locale = "de-AT";
+            Assert.Equal("de-AT", WxlLocalization.LocaleId);
+
+            WxlLocalization.Locale = "de-CH";
+            Assert.Equal("de-DE", WxlLocalization.LocaleId);
             Assert.Equal("Installation", WxlLocalization.GetString("IDS_Title"));
 
             WxlLocalization.Locale = "fr-FR";
@@ -166,7 +172,13 @@ namespace CommonUtils.Tests
         [Fact]
         public void GetString_ExtendedWxlOverridesAndVariablesRedirect()
         {
+            // A string that is not overridable keeps its value, and the rest of the file still loads
+            Assert.Equal("Fixed", WxlLocalization.GetString("IDS_Fixed"));
             Assert.Equal("Extended", WxlLocalization.GetString("IDS_Override"));
+            WxlStringTable table = new WxlStringTable();
+            table.LoadXml("<WixLocalization><String Id='IDS_Fixed' Overridable='no'>Fixed</String></WixLocalization>");
+            table.SetString("IDS_Fixed", "Changed");
+            Assert.Equal("Fixed", table.GetString("IDS_Fixed"));
 
             WxlLocalization.Variables["IDS_Alias"] = "IDS_Title";
             try
@@ -189,7 +201,7 @@ namespace CommonUtils.Tests
         public void FlowDirection_RightToLeftForArabicAndHebrew()
         {
             Assert.Equal(System.Windows.Forms.FlowDirection.LeftToRight, WxlLocalization.FlowDirection);
-            Assert.Equal(System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly, WxlLocalization.MessageBoxFlow);
+            Assert.Equal((System.Windows.Forms.MessageBoxOptions)0, WxlLocalization.MessageBoxFlow);
 
             foreach (string locale in new[] { "ar-SA", "he-IL" })
             {
