@@ -340,11 +340,10 @@ namespace BootstrapperUX
                 }
                 catch (Exception ex)
                 {
-                    // An abandoned mutex makes WaitOne throw even though this thread now owns it.
-                    // Because the mutex is reentrant, the next attempt on the same thread then
-                    // succeeds, which is what the second attempt relies on.
+                    // An abandoned mutex makes WaitOne throw even though this thread now owns it,
+                    // so that counts as acquired; another attempt would take it a second time.
                     this.Engine.Log(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LogLevel.Error, "Exception on lock attempt #" + attemptCtr + ": " + ex.Message);
-                    mutexAcquired = false;
+                    mutexAcquired = ex is AbandonedMutexException;
                 }
                 if (mutexAcquired == true)
                 {
@@ -365,6 +364,7 @@ namespace BootstrapperUX
                 // ReleaseMutex throws unless it is called on the thread that acquired the mutex,
                 // which is the thread that ran Run.
                 this.m_singletonInstallLock.ReleaseMutex();
+                this.m_singletonInstallLock.Dispose();
                 this.m_singletonInstallLock = null;
             }
         }

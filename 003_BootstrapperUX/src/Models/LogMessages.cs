@@ -155,9 +155,9 @@ namespace BootstrapperUX.Models
         /// <returns>Formatted string</returns>
         public static string StringFormat(string str, params object[] args)
         {
-            // Doubling every brace lets braces in the text print as written instead of making
-            // String.Format throw: "a {b}" comes out as "a {b}".
-            return String.Format(str.Replace("{", "{{").Replace("}", "}}"), args);
+            // Text without arguments is no pattern, so its braces print as written instead of
+            // making String.Format throw: "a {b}" comes out as "a {b}".
+            return args.Length == 0 ? str : String.Format(str, args);
         }
 
         /// <summary>

@@ -59,17 +59,23 @@ namespace BootstrapperUX.Models
                 return false;
             }
             
-            ParseUnsupportedAdapters(xmlDoc);
-
-            return true;
+            return ParseUnsupportedAdapters(xmlDoc);
         }
 
-        private void ParseUnsupportedAdapters(XmlDocument xmlDoc)
+        private bool ParseUnsupportedAdapters(XmlDocument xmlDoc)
         {
-            foreach (XmlNode unsupportedAdapterNode in xmlDoc.SelectSingleNode("//UWDInstallerSettings/UnsupportedAdapterList").SelectNodes("Adapter"))
+            XmlNode unsupportedAdapterListNode = xmlDoc.SelectSingleNode("//UWDInstallerSettings/UnsupportedAdapterList");
+            if (unsupportedAdapterListNode == null)
+            {
+                m_model.ResultMessage = m_model.GetLocalizedString("IDS_SETUP_XML_PARSE_FAIL");
+                Log.Error(m_model.ResultMessage);
+                return false;
+            }
+            foreach (XmlNode unsupportedAdapterNode in unsupportedAdapterListNode.SelectNodes("Adapter"))
             {
                 UnsupportedAdapters.Add(unsupportedAdapterNode.InnerText);
             }
+            return true;
         }
 
         private bool ValidateSetupFlags()
