@@ -22,11 +22,11 @@ namespace BootstrapperUX.Tests
         public ShippedDataFixture()
         {
             string folder = ResourcesFolder;
-            while (!Directory.Exists(Path.Combine(folder, "003_BootstrapperUX")))
+            while (!Directory.Exists(Path.Combine(folder, "BootstrapperUX")))
             {
                 folder = Path.GetDirectoryName(folder);
             }
-            ProjectFolder = Path.Combine(folder, "003_BootstrapperUX");
+            ProjectFolder = Path.Combine(folder, "BootstrapperUX");
             Definition = new UWDBundleDefinition(Path.Combine(ResourcesFolder, "UWDBundleDefinition.xml"), ResourcesFolder);
         }
     }
