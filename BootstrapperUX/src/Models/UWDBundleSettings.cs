@@ -80,22 +80,22 @@ namespace BootstrapperUX.Models
 
         private bool ValidateSetupFlags()
         {
-            var emptyIntegerSettings = new List<string>();
+            var missingSettings = new List<string>();
             // MinBatteryLevel, MinSupportedOsVersion and InstallationMode are required;
             // PreInstallHookDLL and SkipBlockExtensions are optional, the latter defaulting to
             // false.
             if (!MinBatteryLevel.HasValue)
-                emptyIntegerSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_MINIMUM_BATTERY_LEVEL"));
+                missingSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_MINIMUM_BATTERY_LEVEL"));
             if (MinSupportedOsVersion == null)
-                emptyIntegerSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_MINIMUM_OS"));
+                missingSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_MINIMUM_OS"));
             if (InstallationMode == null)
-                emptyIntegerSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_INSTALLATION_MODE"));
+                missingSettings.Add(m_model.GetLocalizedString("IDS_SETUP_XML_INSTALLATION_MODE"));
             
             // All missing settings are reported in one message, their localized names joined by
             // commas.
-            if(emptyIntegerSettings.Count > 0)
+            if(missingSettings.Count > 0)
             {
-                var missingInformation = String.Join(", ", emptyIntegerSettings);
+                var missingInformation = String.Join(", ", missingSettings);
                 var arguments = new Dictionary<string, string>();
                 arguments.Add("MissingInformation", missingInformation);
                 m_model.ResultMessage = m_model.GetLocalizedString("IDS_SETUP_XML_MISSING_INFO", arguments);

@@ -202,13 +202,13 @@ namespace BootstrapperUX.Models
             }
         }
 
-        private ReturnCode m_resultCode;
+        private ReturnCode m_returnCode;
         public ReturnCode ReturnCode
         {
-            get { return m_resultCode; }
+            get { return m_returnCode; }
             set {
                 Log.Message("Setting ReturnCode to " + value);
-                m_resultCode = value;
+                m_returnCode = value;
             }
         }
 
