@@ -519,7 +519,6 @@ namespace BootstrapperUX.Models
             do
             {
                 resolved = false;
-                i = -1;
 
                 i = localizedString.IndexOf('[');
                 // This resolves [[name]] placeholders from parameters, one per pass, until a pass
@@ -535,7 +534,7 @@ namespace BootstrapperUX.Models
                         if (parameters.ContainsKey(param))
                         {
                             // Length j + 2 - i covers both opening and both closing brackets.
-                            localizedString = localizedString.Replace(localizedString.Substring(i, j + 1 - i + 1), parameters[param]);
+                            localizedString = localizedString.Replace(localizedString.Substring(i, j + 2 - i), parameters[param]);
                             resolved = true;
                         }
                         else
@@ -623,7 +622,6 @@ namespace BootstrapperUX.Models
             do
             {
                 resolved = false;
-                i = -1;
 
                 // Only single-bracket [name] tokens are resolved; the loop stops at the first "[["
                 // or at a '[' with no matching ']'. String variables win over numeric ones, and
@@ -1393,7 +1391,7 @@ namespace BootstrapperUX.Models
 
             // Exit code 3010 from a package means it needs a reboot. The flag then drives the
             // REBOOT_REQUIRED return code in ApplyComplete.
-            if (3010 == e.Status)
+            if ((int)ReturnCode.REBOOT_REQUIRED == e.Status)
             {
                 RebootRequired = true;
             }
