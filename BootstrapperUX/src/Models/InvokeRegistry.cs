@@ -1,4 +1,3 @@
-using BootstrapperUX;
 using Microsoft.Tools.WindowsInstallerXml;
 using Microsoft.Win32;
 using System;

@@ -11,7 +11,6 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Prism.Mvvm;
 using InfHelper;
 using System.Runtime.InteropServices;
-using BootstrapperUX.Models;
 
 namespace BootstrapperUX.Models
 {

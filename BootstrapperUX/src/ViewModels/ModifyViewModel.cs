@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using System.Diagnostics.Tracing;
 using System.Windows;
 using Prism.Commands;
 using Prism.Mvvm;
